@@ -3,6 +3,7 @@ namespace Dalrazo.Configuraciones
 	using System;
 	using System.Data.Common;
 	using Microsoft.EntityFrameworkCore;
+	using Microsoft.EntityFrameworkCore.Infrastructure;
 	using Microsoft.EntityFrameworkCore.Metadata.Builders;
 	using Microsoft.Extensions.Configuration;
 	using Microsoft.Extensions.DependencyInjection;
@@ -11,6 +12,7 @@ namespace Dalrazo.Configuraciones
 	using Dalrazo.Bd.Modelos;
 	using Dalrazo.Inyecciones.Servicios;
 	using Dalrazo.EF.Servicios;
+	using Dalrazo.EF.Configuraciones;
 	using System.Collections.Generic;
 
 	public static class ConfiguracionesContextoBd
@@ -188,6 +190,8 @@ namespace Dalrazo.Configuraciones
 							break;
 					}
 
+					((IDbContextOptionsBuilderInfrastructure)options).AddOrUpdateExtension(new ExtensionDeOpcionesDeContextoBd((ControladorBD)v_opciones.Tipo));
+
 					options.EnableSensitiveDataLogging(v_opciones.TrazarDatosSensibles);
 					options.EnableDetailedErrors();
 				}
@@ -212,6 +216,7 @@ namespace Dalrazo.Configuraciones
 			if (p_opciones.MigracionAutomatica)
 			{
 				p_builder.Services.AddScoped<IProcesoDeArranqueEncolado, ProcesoMigracionBaseDeDatos<TContexto>>();
+				p_builder.Services.AddHostedService<ServicioDeArranqueEncolado>();
 			}
 
 			return p_builder;

@@ -1,0 +1,8 @@
+namespace Dalrazo.Filtros
+{
+  public enum TipoOrdenacion
+  {
+    Ascendente,
+    Descendente
+  }
+}
