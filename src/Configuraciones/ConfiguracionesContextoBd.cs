@@ -43,7 +43,7 @@ namespace Dalrazo.Configuraciones
 			OpcionesContextoBd p_opciones) where TContexto : DbContext
 		{
 			p_builder.Services.AddDbContext<TContexto>(
-				async (serviceProvider, options) =>
+				(serviceProvider, options) =>
 				{
 					var v_opciones = serviceProvider.GetRequiredService<OpcionesContextoBd>();
 

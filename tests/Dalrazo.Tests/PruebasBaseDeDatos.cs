@@ -84,6 +84,14 @@ namespace Dalrazo.Tests
 			}
 		}
 
+		[Fact]
+		public void ElErrorAlConfigurarElProveedorLlegaAQuienPideElContexto()
+		{
+			using var v_host = Anfitrion.Crea(new Dictionary<string, string?> { ["BaseDeDatos:Tipo"] = "Oracle" });
+
+			Assert.ThrowsAny<System.ArgumentException>(() => Contexto(v_host));
+		}
+
 		[Theory]
 		[InlineData(TipoBd.Sqlite)]
 		[InlineData(TipoBd.Oracle)]
