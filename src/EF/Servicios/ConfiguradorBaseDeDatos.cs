@@ -24,7 +24,7 @@ namespace Dalrazo.EF.Servicios
 	{
 		public ContextoBd(DbContextOptions<TContexto> p_opciones, IEnumerable<IConfiguradorDeContextoBd<TContexto>> p_configuradores) : base(p_opciones)
 		{
-			this.p_configuradores = p_configuradores;
+			this.configuradores = p_configuradores;
 
 			var v_ext = p_opciones.FindExtension<ExtensionDeOpcionesDeContextoBd>();
 			this.controlador = v_ext.Controlador;
@@ -32,11 +32,11 @@ namespace Dalrazo.EF.Servicios
 
 		protected override void OnModelCreating(ModelBuilder modelBuilder)
 		{
-			foreach(var p_configurador in this.p_configuradores)
+			foreach(var v_configurador in this.configuradores)
 			{
-				if (p_configurador.Controlador == this.controlador)
+				if (v_configurador.Controlador == this.controlador)
 				{
-					p_configurador.Configurar(modelBuilder);
+					v_configurador.Configurar(modelBuilder);
 				}
 			}
 		}
@@ -51,7 +51,7 @@ namespace Dalrazo.EF.Servicios
 			}, LogLevel.Debug);
 		}
 
-		private readonly IEnumerable<IConfiguradorDeContextoBd<TContexto>> p_configuradores;
+		private readonly IEnumerable<IConfiguradorDeContextoBd<TContexto>> configuradores;
 		private readonly ControladorBD controlador;
 	}
 }
