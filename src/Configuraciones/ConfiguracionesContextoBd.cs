@@ -97,20 +97,20 @@ namespace Dalrazo.Configuraciones
 							break;
 						case OpcionesContextoBd.TipoBd.PostgreSql:
 							options.UseNpgsql(v_opciones.Conexion,
-								postgressOptions =>
+								postgresOptions =>
 								{
 									if (v_opciones.EnsambladosDeMigracion.TryGetValue(v_opciones.Tipo, out string? v_ensamblado))
 									{
-										postgressOptions.MigrationsAssembly(v_ensamblado);
+										postgresOptions.MigrationsAssembly(v_ensamblado);
 
 									}
 
 									if (v_opciones.NombreTablaMigraciones != null)
 									{
-										postgressOptions.MigrationsHistoryTable(v_opciones.NombreTablaMigraciones, v_opciones.EsquemaTablaMigraciones);
+										postgresOptions.MigrationsHistoryTable(v_opciones.NombreTablaMigraciones, v_opciones.EsquemaTablaMigraciones);
 									}
 
-									postgressOptions.UseQuerySplittingBehavior(v_opciones.DividirConsultas ? QuerySplittingBehavior.SplitQuery : QuerySplittingBehavior.SingleQuery);
+									postgresOptions.UseQuerySplittingBehavior(v_opciones.DividirConsultas ? QuerySplittingBehavior.SplitQuery : QuerySplittingBehavior.SingleQuery);
 								}
 							);
 							break;
@@ -133,15 +133,15 @@ namespace Dalrazo.Configuraciones
 							);
 							break;
 						case OpcionesContextoBd.TipoBd.MariaDb:
-							var serverVersion = ServerVersion.Create(10, 6, 0, Pomelo.EntityFrameworkCore.MySql.Infrastructure.ServerType.MariaDb);
+							var v_versionMariaDb = ServerVersion.Create(10, 6, 0, Pomelo.EntityFrameworkCore.MySql.Infrastructure.ServerType.MariaDb);
 							try
 							{
-								serverVersion = ServerVersion.AutoDetect(v_opciones.Conexion??"");
+								v_versionMariaDb = ServerVersion.AutoDetect(v_opciones.Conexion??"");
 							}
 							catch { }
 							
 
-							options.UseMySql(v_opciones.Conexion??"", serverVersion,
+							options.UseMySql(v_opciones.Conexion??"", v_versionMariaDb,
 								mySqlOptions =>
 								{
 									if (v_opciones.EnsambladosDeMigracion.TryGetValue(v_opciones.Tipo, out string? v_ensamblado))
@@ -161,15 +161,15 @@ namespace Dalrazo.Configuraciones
 
 							break;
 						case OpcionesContextoBd.TipoBd.MySql:
-							var serverVersion2 = ServerVersion.Create(8, 4, 0, Pomelo.EntityFrameworkCore.MySql.Infrastructure.ServerType.MySql);
+							var v_versionMySql = ServerVersion.Create(8, 4, 0, Pomelo.EntityFrameworkCore.MySql.Infrastructure.ServerType.MySql);
 							try
 							{
-								serverVersion2 = ServerVersion.AutoDetect(v_opciones.Conexion ?? "");
+								v_versionMySql = ServerVersion.AutoDetect(v_opciones.Conexion ?? "");
 							}
 							catch { }
 
 
-							options.UseMySql(v_opciones.Conexion ?? "", serverVersion2,
+							options.UseMySql(v_opciones.Conexion ?? "", v_versionMySql,
 								mySqlOptions =>
 								{
 									if (v_opciones.EnsambladosDeMigracion.TryGetValue(v_opciones.Tipo, out string? v_ensamblado))
